@@ -223,7 +223,7 @@ namespace KNOTlayout
 			// 
 			this.menuItem7.Index = 4;
 			this.menuItem7.RadioCheck = true;
-			this.menuItem7.Text = "Show to 50%";
+			this.menuItem7.Text = "Show top 50%";
 			this.menuItem7.Click += new System.EventHandler(this.menuItem7_Click);
 			// 
 			// menuItem8
@@ -315,6 +315,79 @@ namespace KNOTlayout
 				ReadLayoutFile(fileName);
 			
 			}
+		}
+
+		private void ReadLayoutFile(String fileName) {
+			System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+			String[] lines, f;
+			int i, n = 0;
+			try {
+				lines = System.IO.File.ReadAllLines(fileName);
+				f = layoutLine(lines, n, 2);
+				nodeCt = int.Parse(f[0]);
+				linkCt = int.Parse(f[1]);
+				nodeLoc = new double[nodeCt,2];
+				nodeNames = new String[nodeCt];
+				linkData = new int[linkCt,3];
+				for (i=0; i<nodeCt; i++) {
+					f = layoutLine(lines, ++n, 3);
+					nodeLoc[i,0] = double.Parse(f[0], inv);
+					nodeLoc[i,1] = double.Parse(f[1], inv);
+					nodeNames[i] = f[2].Trim();
+				}
+				for (i=0; i<linkCt; i++) {
+					f = layoutLine(lines, ++n, 3);
+					linkData[i,0] = int.Parse(f[0]) - 1;
+					linkData[i,1] = int.Parse(f[1]) - 1;
+					linkData[i,2] = int.Parse(f[2]);
+					if (linkData[i,0] < 0 || linkData[i,0] >= nodeCt || linkData[i,1] < 0 || linkData[i,1] >= nodeCt)
+						throw new FormatException("a link names a node that is not there");
+					if (i == 0 || linkData[i,2] < linkMin) linkMin = linkData[i,2];
+					if (i == 0 || linkData[i,2] > linkMax) linkMax = linkData[i,2];
+				}
+			}
+			catch(Exception e) {
+				nodeCt = linkCt = 0;
+				nodeLabels = largeNodeLabels = new Label[0];
+				this.Text = "Graph of:  ";
+				layoutGraphDraw();
+				MessageBox.Show(this, "Could not read " + fileName + "\nline " + (n+1) + ": " + e.Message, "KNOTlayout");
+				return;
+			}
+			nodeLabels = new Label[nodeCt];
+			largeNodeLabels = new Label[nodeCt];
+			for (i=0; i<nodeCt; i++) {
+				if (i == 0 || nodeLoc[i,0] < minX) minX = nodeLoc[i,0];
+				if (i == 0 || nodeLoc[i,0] > maxX) maxX = nodeLoc[i,0];
+				if (i == 0 || nodeLoc[i,1] < minY) minY = nodeLoc[i,1];
+				if (i == 0 || nodeLoc[i,1] > maxY) maxY = nodeLoc[i,1];
+				nodeLabels[i] = new Label();
+				nodeLabels[i].Text = nodeNames[i];
+				nodeLabels[i].Font = new Font(this.Font.FontFamily,7,FontStyle.Regular);
+				nodeLabels[i].AutoSize = true;
+				largeNodeLabels[i] = new Label();
+				largeNodeLabels[i].Text = nodeNames[i];
+				largeNodeLabels[i].Font = new Font(this.Font.FontFamily,8,FontStyle.Regular);
+				largeNodeLabels[i].AutoSize = true;
+			}
+			// leave room at the edges for the names
+			double padX = (maxX-minX)*.1, padY = (maxY-minY)*.1;
+			if (padX == 0) padX = 1;
+			if (padY == 0) padY = 1;
+			minX -= padX;
+			maxX += padX;
+			minY -= padY;
+			maxY += padY;
+			if (showLabels) layoutGraphPanel.Controls.AddRange(nodeLabels);
+			this.Text = "Graph of:  " + fileName;
+			menuItem3_Click(menuItem3, EventArgs.Empty);
+		}
+
+		private String[] layoutLine(String[] lines, int n, int count) {
+			if (n >= lines.Length) throw new FormatException("the line is missing");
+			String[] f = lines[n].Trim().Split(new char[] {' ', '\t'}, count, StringSplitOptions.RemoveEmptyEntries);
+			if (f.Length < count) throw new FormatException("a value is missing");
+			return f;
 		}
 
 		private void Form1_Resize(object sender, System.EventArgs e) {
