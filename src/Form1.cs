@@ -21,6 +21,8 @@ namespace KNOTlayout
 		private System.Windows.Forms.MenuItem        menuItem4;
 		private System.Windows.Forms.MenuItem        menuExit;
 		private System.Windows.Forms.OpenFileDialog  openFileDialog1;
+		private System.Windows.Forms.PrintDialog     printDialog1;
+		private System.Drawing.Printing.PrintDocument printDocument1;
 		private int                                  nodeCt;
 		private int                                  linkCt;
 		private double                               minX;
@@ -101,6 +103,8 @@ namespace KNOTlayout
 			this.menuItem7 = new System.Windows.Forms.MenuItem();
 			this.menuItem8 = new System.Windows.Forms.MenuItem();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+			this.printDialog1 = new System.Windows.Forms.PrintDialog();
+			this.printDocument1 = new System.Drawing.Printing.PrintDocument();
 			this.fishEyePanel.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -168,6 +172,7 @@ namespace KNOTlayout
 			// 
 			this.menuPrint.Index = 1;
 			this.menuPrint.Text = "&Print...";
+			this.menuPrint.Click += new System.EventHandler(this.menuPrint_Click);
 			// 
 			// menuItem4
 			// 
@@ -178,6 +183,7 @@ namespace KNOTlayout
 			// 
 			this.menuExit.Index = 3;
 			this.menuExit.Text = "E&xit";
+			this.menuExit.Click += new System.EventHandler(this.menuExit_Click);
 			// 
 			// menuItem1
 			// 
@@ -232,6 +238,14 @@ namespace KNOTlayout
 			this.menuItem8.RadioCheck = true;
 			this.menuItem8.Text = "Show top 75%";
 			this.menuItem8.Click += new System.EventHandler(this.menuItem8_Click);
+			// 
+			// printDialog1
+			// 
+			this.printDialog1.Document = this.printDocument1;
+			// 
+			// printDocument1
+			// 
+			this.printDocument1.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(this.printDocument1_PrintPage);
 			// 
 			// Form1
 			// 
@@ -388,6 +402,28 @@ namespace KNOTlayout
 			String[] f = lines[n].Trim().Split(new char[] {' ', '\t'}, count, StringSplitOptions.RemoveEmptyEntries);
 			if (f.Length < count) throw new FormatException("a value is missing");
 			return f;
+		}
+
+		private void menuPrint_Click(object sender, System.EventArgs e) {
+			if (printDialog1.ShowDialog(this) == DialogResult.OK) printDocument1.Print();
+		}
+
+		private void printDocument1_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e) {
+			// draw the page as a bitmap: text drawn straight on the printer lands in the wrong place
+			Bitmap page = new Bitmap(layoutGraphPanel.Width, layoutGraphPanel.Height);
+			Graphics g = Graphics.FromImage(page);
+			drawNetwork(g);
+			for (int i=0; showLabels && i<nodeCt; i++) {
+				g.FillRectangle(Brushes.White, new Rectangle(nodeLabels[i].Location, nodeLabels[i].Size));
+				g.DrawString(nodeLabels[i].Text, nodeLabels[i].Font, Brushes.Black, nodeLabels[i].Location);
+			}
+			Rectangle m = e.MarginBounds;
+			double scale = Math.Min((double)m.Width/page.Width, (double)m.Height/page.Height);
+			e.Graphics.DrawImage(page, m.X, m.Y, (int)(page.Width*scale), (int)(page.Height*scale));
+		}
+
+		private void menuExit_Click(object sender, System.EventArgs e) {
+			this.Close();
 		}
 
 		private void Form1_Resize(object sender, System.EventArgs e) {
