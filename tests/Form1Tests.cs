@@ -112,7 +112,7 @@ namespace KNOTlayout.Tests
 		[Fact]
 		public void OpenShowsEveryNodeNameAtItsPlaceWithAllLinks()
 			{
-			Call("menuItem6_Click", Menu("menuItem6"), EventArgs.Empty);
+			Menu("menuItem6").PerformClick();
 			Open(Sample);
 			Assert.Equal("Graph of:  " + path, form.Text);
 			Label[] labels = (Label[])Get("nodeLabels");
@@ -132,10 +132,10 @@ namespace KNOTlayout.Tests
 		public void LabelToggleSwapsNamesForSquaresAndBack()
 			{
 			Open(Sample);
-			Call("menuItem2_Click", Menu("menuItem2"), EventArgs.Empty);
+			Menu("menuItem2").PerformClick();
 			Assert.Empty(Panel("layoutGraphPanel").Controls);
 			Assert.Equal(Color.YellowGreen.ToArgb(), Drawn().GetPixel(At(1).X, At(1).Y).ToArgb());
-			Call("menuItem2_Click", Menu("menuItem2"), EventArgs.Empty);
+			Menu("menuItem2").PerformClick();
 			Assert.Equal(3, Panel("layoutGraphPanel").Controls.Count);
 			Assert.True(Menu("menuItem2").Checked);
 			}
@@ -145,12 +145,12 @@ namespace KNOTlayout.Tests
 			{
 			Open(Sample);
 			Point weak = Between(At(0), At(1)), strong = Between(At(1), At(2));
-			Call("menuItem6_Click", Menu("menuItem6"), EventArgs.Empty);
+			Menu("menuItem6").PerformClick();
 			Bitmap b = Drawn();
 			Assert.False(Dark(b, weak.X, weak.Y));
 			Assert.True(Dark(b, strong.X, strong.Y));
 			Assert.False(Menu("menuItem3").Checked);
-			Call("menuItem3_Click", Menu("menuItem3"), EventArgs.Empty);
+			Menu("menuItem3").PerformClick();
 			Assert.True(Dark(Drawn(), weak.X, weak.Y));
 			Assert.False(Menu("menuItem6").Checked);
 			}
@@ -242,7 +242,7 @@ namespace KNOTlayout.Tests
 		public void PrintedPageHoldsLinksAndNames()
 			{
 			Open(Sample);
-			Call("menuItem6_Click", Menu("menuItem6"), EventArgs.Empty);
+			Menu("menuItem6").PerformClick();
 			Bitmap page = new Bitmap(850, 1100);
 			Rectangle margins = new Rectangle(100, 100, 650, 900);
 			using (Graphics g = Graphics.FromImage(page))
@@ -263,7 +263,7 @@ namespace KNOTlayout.Tests
 		[Fact]
 		public void ExitClosesTheWindow()
 			{
-			Call("menuExit_Click", Menu("menuExit"), EventArgs.Empty);
+			Menu("menuExit").PerformClick();
 			Assert.True(form.IsDisposed);
 			}
 		}
