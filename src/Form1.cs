@@ -31,7 +31,7 @@ namespace KNOTlayout
 		private double                               minY;
 		private double[,]                            nodeLoc;
 		private String[]                             nodeNames;
-		private Label[]                              nodeLabels;
+		private Label[]                              nodeLabels = new Label[0];
 		private Label[]                              largeNodeLabels;
 		private int[,]                               linkData;
 		private double                               linkMin;

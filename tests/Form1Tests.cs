@@ -131,6 +131,9 @@ namespace KNOTlayout.Tests
 		[Fact]
 		public void LabelToggleSwapsNamesForSquaresAndBack()
 			{
+			// before any file too
+			Menu("menuItem2").PerformClick();
+			Menu("menuItem2").PerformClick();
 			Open(Sample);
 			Menu("menuItem2").PerformClick();
 			Assert.Empty(Panel("layoutGraphPanel").Controls);
