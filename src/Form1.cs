@@ -370,6 +370,8 @@ namespace KNOTlayout
 			}
 			nodeLabels = new Label[nodeCt];
 			largeNodeLabels = new Label[nodeCt];
+			Font font = new Font(this.Font.FontFamily,7,FontStyle.Regular);
+			Font largeFont = new Font(this.Font.FontFamily,8,FontStyle.Regular);
 			for (i=0; i<nodeCt; i++) {
 				if (i == 0 || nodeLoc[i,0] < minX) minX = nodeLoc[i,0];
 				if (i == 0 || nodeLoc[i,0] > maxX) maxX = nodeLoc[i,0];
@@ -377,11 +379,11 @@ namespace KNOTlayout
 				if (i == 0 || nodeLoc[i,1] > maxY) maxY = nodeLoc[i,1];
 				nodeLabels[i] = new Label();
 				nodeLabels[i].Text = nodeNames[i];
-				nodeLabels[i].Font = new Font(this.Font.FontFamily,7,FontStyle.Regular);
+				nodeLabels[i].Font = font;
 				nodeLabels[i].AutoSize = true;
 				largeNodeLabels[i] = new Label();
 				largeNodeLabels[i].Text = nodeNames[i];
-				largeNodeLabels[i].Font = new Font(this.Font.FontFamily,8,FontStyle.Regular);
+				largeNodeLabels[i].Font = largeFont;
 				largeNodeLabels[i].AutoSize = true;
 			}
 			// leave room at the edges for the names
