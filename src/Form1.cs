@@ -322,9 +322,9 @@ namespace KNOTlayout
  
 		private void menuOpen_Click(object sender, System.EventArgs e) {
 			openFileDialog1.Filter = "PCKnot Layout files |*.lo";
-			minX = maxX = maxY = minY = 0;
-			if (layoutGraphPanel.HasChildren) layoutGraphPanel.Controls.Clear();
 			if (openFileDialog1.ShowDialog(this) == DialogResult.OK) {
+				minX = maxX = maxY = minY = 0;
+				if (layoutGraphPanel.HasChildren) layoutGraphPanel.Controls.Clear();
 				String fileName = openFileDialog1.FileName;
 				ReadLayoutFile(fileName);
 			

@@ -90,6 +90,19 @@ namespace KNOTlayout.Tests
 			return new Point((int)((loc[i,0] - minX)*(p.Width/(maxX-minX))), (int)((loc[i,1] - minY)*(p.Height/(maxY-minY))));
 			}
 
+		// closes each box or dialog that opens over the form, as its close button does
+		private Timer CloseEachBox(Action closed)
+			{
+			Timer closer = new Timer();
+			closer.Interval = 200;
+			closer.Tick += delegate {
+				foreach (Form f in Application.OpenForms)
+					if (f != form && f.Visible) { closed(); f.Close(); return; }
+				};
+			closer.Start();
+			return closer;
+			}
+
 		private static Point Centre(Control c)
 			{
 			return new Point(c.Left + c.Width/2, c.Top + c.Height/2);
@@ -125,6 +138,13 @@ namespace KNOTlayout.Tests
 				Assert.True(new Rectangle(Point.Empty, Panel("layoutGraphPanel").Size).Contains(labels[i].Bounds));
 				}
 			Assert.True(Menu("menuItem3").Checked);
+			Assert.True(Dark(Drawn(), Between(At(0), At(1)).X, Between(At(0), At(1)).Y));
+
+			// a cancelled Open keeps the graph that is shown
+			int dialogs = 0;
+			using (CloseEachBox(() => dialogs++)) Menu("menuOpen").PerformClick();
+			Assert.Equal(1, dialogs);
+			Assert.Equal(3, Panel("layoutGraphPanel").Controls.Count);
 			Assert.True(Dark(Drawn(), Between(At(0), At(1)).X, Between(At(0), At(1)).Y));
 			}
 
@@ -225,13 +245,7 @@ namespace KNOTlayout.Tests
 				{
 				Open(Sample);
 				int boxes = 0;
-				Timer closer = new Timer();
-				closer.Interval = 200;
-				closer.Tick += delegate {
-					foreach (Form f in Application.OpenForms)
-						if (f != form) { boxes++; f.Close(); return; }
-					};
-				closer.Start();
+				Timer closer = CloseEachBox(() => boxes++);
 				Open(text);
 				closer.Dispose();
 				Assert.Equal(1, boxes);
