@@ -616,9 +616,9 @@ namespace KNOTlayout
 
 				Point prevLoc2 = largeLayoutPanel.Location;
 				if (deltaX != 0) incX = (int) (deltaX*(((double)largeLayoutPanel.Size.Width)/
-					((double)layoutGraphPanel.Size.Width)) + 0.5*(deltaX/Math.Abs(deltaX)));
+					layoutGraphPanel.Size.Width) + 0.5*(deltaX/Math.Abs(deltaX)));
 				if (deltaY != 0) incY = (int) (deltaY*(((double) largeLayoutPanel.Size.Height)/
-					((double)layoutGraphPanel.Size.Height)) + 0.5*(deltaY/Math.Abs(deltaY)));
+					layoutGraphPanel.Size.Height) + 0.5*(deltaY/Math.Abs(deltaY)));
 				prevLoc2.X -= incX;
 				prevLoc2.Y -= incY;
 				moveX += incX - deltaX;
@@ -648,7 +648,7 @@ namespace KNOTlayout
 			Point fpLoc = largeLayoutPanel.Location;
 			if (e.Delta != 0) {
 				int incX = -e.Delta;
-				int incY = (int)(-e.Delta*3/4);
+				int incY = -e.Delta*3/4;
 				fpLoc.X = (int)(((double)(fpLoc.X-fishEyePanel.Size.Width/2)/fpSZ.Width)*(fpSZ.Width+incX) -.5);
 				fpLoc.Y = (int)(((double)(fpLoc.Y-fishEyePanel.Size.Height/2)/fpSZ.Height)*(fpSZ.Height+incY) -.5);
 				fpLoc.X += fishEyePanel.Size.Width/2;
