@@ -325,8 +325,7 @@ namespace KNOTlayout
 			if (openFileDialog1.ShowDialog(this) == DialogResult.OK) {
 				minX = maxX = maxY = minY = 0;
 				if (layoutGraphPanel.HasChildren) layoutGraphPanel.Controls.Clear();
-				String fileName = openFileDialog1.FileName;
-				ReadLayoutFile(fileName);
+				ReadLayoutFile(openFileDialog1.FileName);
 			
 			}
 		}
