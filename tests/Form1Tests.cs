@@ -245,9 +245,7 @@ namespace KNOTlayout.Tests
 				{
 				Open(Sample);
 				int boxes = 0;
-				Timer closer = CloseEachBox(() => boxes++);
-				Open(text);
-				closer.Dispose();
+				using (CloseEachBox(() => boxes++)) Open(text);
 				Assert.Equal(1, boxes);
 				Assert.Equal(0, (int)Get("nodeCt"));
 				Assert.Equal("Graph of:", form.Text.Trim());
